@@ -33,6 +33,12 @@ namespace JJGameLibrary
 
         public PlayerIndex GamePadIndex { get; set; }
 
+        // the monkey's y when it stands on the bottom of the field
+        int Ground
+        {
+            get { return this.field.Bottom - MonkeyHeight; }
+        }
+
         internal Rectangle MonkeyRectangle
         {
             get { return new Rectangle((int)monkey.X, (int)monkey.Y, MonkeyWidth, MonkeyHeight); }
@@ -134,7 +140,7 @@ namespace JJGameLibrary
 
         public void Jump(GameTime time)
         {
-            if (playing && monkey.Y == field.Bottom - MonkeyHeight)
+            if (playing && monkey.Y == Ground)
                 speedY = -600;
         }
 
@@ -158,9 +164,9 @@ namespace JJGameLibrary
             float seconds = (float)time.ElapsedGameTime.TotalSeconds;
             speedY += 1500 * seconds;
             monkey.Y += speedY * seconds;
-            if (monkey.Y >= field.Bottom - MonkeyHeight)
+            if (monkey.Y >= Ground)
             {
-                monkey.Y = field.Bottom - MonkeyHeight;
+                monkey.Y = Ground;
                 speedY = 0;
             }
 
@@ -189,7 +195,7 @@ namespace JJGameLibrary
             score = 0;
             lives = 3;
             speedY = 0;
-            monkey = new Vector2(field.Center.X - MonkeyWidth / 2, field.Bottom - MonkeyHeight);
+            monkey = new Vector2(field.Center.X - MonkeyWidth / 2, Ground);
             DropBanana();
         }
 
