@@ -157,7 +157,7 @@ namespace JJXbox360Game
                 s = GamePad.GetState(p);
                 if (s.IsConnected)
                 {
-                    if (s.Buttons.A == ButtonState.Pressed)
+                    if (s.Buttons.A == ButtonState.Pressed || s.Buttons.Start == ButtonState.Pressed)
                     {
                         i = p;
                         return true;

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using JJGameLibrary;
 using JJXbox360Game;
 using Microsoft.Xna.Framework;
@@ -63,10 +64,23 @@ namespace Tests
             Assert.True(main.Back(Time(0)));
         }
 
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern int SDL_JoystickAttachVirtual(int type, int axes, int buttons, int hats);
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern IntPtr SDL_JoystickOpen(int index);
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern int SDL_JoystickSetVirtualButton(IntPtr pad, int button, byte value);
+
         [Fact]
         public void PadMovesTheMonkey()
         {
-            main.Start();
+            // Start alone, on a virtual controller (type 1, Start is button 6), starts a game
+            IntPtr controller = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
+            SDL_JoystickSetVirtualButton(controller, 6, 1);
+            object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shell);
+            platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
+            shell.RunOneFrame();
+            Assert.False(main.IsFrontPageVisible());
             int x = main.MonkeyRectangle.X;
             GamePadState pad = new GamePadState(new Vector2(1, 0), Vector2.Zero, 0, 0, 0);
             typeof(JJXBox360Game).GetMethod("HandleGamePadInput", BindingFlags.NonPublic | BindingFlags.Instance)
