@@ -79,7 +79,7 @@ namespace JJXbox360Game
 
             Rectangle titleSafeArea = GetTitleSafeArea(0.9f, gameWindow);
 
-            game = new JJGameLibrary.JJGameMain(this, gameWindow, titleSafeArea);
+            game = new JJGameMain(this, gameWindow, titleSafeArea);
         }
 
         // this funtion takes a percentage (80% or whatever) and the rectangle you want to
@@ -125,8 +125,7 @@ namespace JJXbox360Game
                     isActive = HandleGamePadInput(state, gameTime);
             }
 
-            Point po = new Point(-1, -1);
-            JJGameLibrary.JJGameMain.GameResult result = game.Update(gameTime, po, isActive);
+            JJGameMain.GameResult result = game.Update(gameTime, new Point(-1, -1), isActive);
             if (result == JJGameMain.GameResult.QUIT)
                 this.Exit();
 
